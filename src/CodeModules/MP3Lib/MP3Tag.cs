@@ -29,7 +29,7 @@ using System.Windows.Forms;
 					fs.Close();
 				}
 
-				ASCIIEncoding enc = new ASCIIEncoding();
+				Encoding enc = Encoding.GetEncoding("ISO-8859-1");
 				string utfString = enc.GetString(buffer);
 
 				if (utfString.Substring(0, 3) == "TAG")
@@ -123,7 +123,7 @@ using System.Windows.Forms;
 				buffer[x] = 0;  //empty out buffer
 			}
 
-			ASCIIEncoding enc = new ASCIIEncoding();
+			Encoding enc = Encoding.GetEncoding("ISO-8859-1");
 			byte [] enc_sz = enc.GetBytes( "TAG" );
 			Array.Copy( enc_sz, 0, buffer, (0), enc_sz.Length );
 
@@ -241,7 +241,7 @@ using System.Windows.Forms;
 				{
 					break;
 				}
-				if (c > (char)127) 
+				if (c > (char)255) 
 				{
 					break;
 				}
