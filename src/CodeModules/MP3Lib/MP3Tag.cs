@@ -125,7 +125,7 @@ using System.Windows.Forms;
 
 			Encoding enc = Encoding.GetEncoding("ISO-8859-1");
 			byte [] enc_sz = enc.GetBytes( "TAG" );
-			Array.Copy( enc_sz, 0, buffer, (0), enc_sz.Length );
+			Array.Copy( enc_sz, 0, buffer, 0, enc_sz.Length );
 
 			enc_sz = enc.GetBytes( paramMP3.id3Title);
 			Array.Copy( enc_sz, 0, buffer, 3, enc_sz.Length );
@@ -212,8 +212,7 @@ using System.Windows.Forms;
 		{
 			if (srcString != null)
 			{
-				char chrNil = ' ';
-				srcString = srcString.Replace( toStrip, chrNil );
+				srcString = srcString.Replace( toStrip, ' ' );
 				srcString = srcString.Trim();
 			}			
 		}
