@@ -220,7 +220,7 @@ using System.Windows.Forms;
 		private static bool checkNumeric(string s)
 		{
 			Regex numeric = new Regex(@"^\d+$");
-			if ((s != null) && (!s.Equals(string.Empty)) && (s != null))
+			if ((s != null) && (!s.Equals(string.Empty)))
 			{
 				Match isNumeric = numeric.Match(s);
 
