@@ -240,7 +240,7 @@ using System.Windows.Forms;
 				{
 					break;
 				}
-				if (c > (char)255) 
+				if (c > 255) 
 				{
 					break;
 				}
