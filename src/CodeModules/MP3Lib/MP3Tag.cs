@@ -30,29 +30,29 @@ using System.Windows.Forms;
 				}
 
 				Encoding enc = Encoding.GetEncoding("ISO-8859-1");
-				string utfString = enc.GetString(buffer);
+				string tagText = enc.GetString(buffer);
 
-				if (utfString.Substring(0, 3) == "TAG")
+				if (tagText.Substring(0, 3) == "TAG")
 				{
 					string tmp;
 				
 
-					tmp = utfString.Substring(3, 30).Trim();
+					tmp = tagText.Substring(3, 30).Trim();
 					paramMP3.id3Title = tmp.Substring(0,ParseString(tmp));
 
-					tmp = utfString.Substring(33, 30).Trim();
+					tmp = tagText.Substring(33, 30).Trim();
 					paramMP3.id3Artist = tmp.Substring(0,ParseString(tmp));
 				
-					tmp = utfString.Substring(63, 30).Trim();
+					tmp = tagText.Substring(63, 30).Trim();
 					paramMP3.id3Album = tmp.Substring(0,ParseString(tmp));
 
-					tmp = utfString.Substring(93, 4).Trim();
+					tmp = tagText.Substring(93, 4).Trim();
 					paramMP3.id3Year = tmp.Substring(0,ParseString(tmp));
 				
-					tmp = utfString.Substring(97, 28).Trim();
+					tmp = tagText.Substring(97, 28).Trim();
 					paramMP3.id3Comment = tmp.Substring(0,ParseString(tmp));
 
-					if (utfString[125] == 0)
+					if (tagText[125] == 0)
 					{
 						paramMP3.id3TrackNumber = buffer[126];
 					}
